@@ -119,6 +119,20 @@ public class IAPHelper
 
     public void checkUnsentReceipt()
     {
+        string[] receipts = getUnsentReceipts();
+        if (receipts == null)
+        {
+            return;
+        }
+
+        foreach (string receiptInfo in receipts)
+        {
+            if (!string.IsNullOrEmpty(receiptInfo))
+            {
+                string[] iapInfo = receiptInfo.Split(ORDER_PARAM_ARR, StringSplitOptions.None);
+                sendReceipt(iapInfo[1], iapInfo.Length >= 3 ? iapInfo[2] : string.Empty);
+            }
+        }
     }
 
     public void removeReceipt(string orderId, string transactionId)

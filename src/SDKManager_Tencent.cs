@@ -116,6 +116,12 @@ public class SDKManager_Tencent : MonoBehaviour {
 		var resultHT = React.JsonSerializer.Decode(str) as System.Collections.Hashtable;
 		if(resultHT != null)
 		{
+			Token = resultHT["Token"] as string;
+			OpenId = resultHT["OpenId"] as string;
+			PayToken = resultHT["PayToken"] as string;
+			Pf = resultHT["Pf"] as string;
+			Pf_Key = resultHT["Pf_Key"] as string;
+			Type = (LoginTpye)Convert.ToInt32(resultHT["Type"]);
 			if(LoginSuccessCallback != null)
 			{
 				LoginSuccessCallback();

@@ -332,6 +332,11 @@ public class UICycleScroll : MonoBehaviour
             mItemList.RemoveAt(sourceIndex);
             mItemList.Insert(targetIndex, widget);
             widget.name = index.ToString();
+            UIVisitor movedVisitor = widget.GetComponent<UIVisitor>();
+            if (movedVisitor != null)
+            {
+                movedVisitor.Index = index;
+            }
             mMovedWidgets.Add(widget);
         }
 
@@ -385,10 +390,7 @@ public class UICycleScroll : MonoBehaviour
             {
                 visitor.Index = index;
             }
-            else
-            {
-                widget.name = index.ToString();
-            }
+            widget.name = index.ToString();
             mMovedWidgets.Add(widget);
         }
 
