@@ -28,7 +28,7 @@ static class Support
         File.WriteAllText(Path.Combine(Dir, "users.json"), """
         {"users": {
           "qq_alice": {"token": "ta", "nickName": "Alice", "gender": "nv", "figureurl_qq": "http://q/alice/", "is_qq_vip": 1, "qq_vip_level": 5, "is_qq_year_vip": 1,
-                       "qqFriends": ["qq_bob", "qq_carol"], "game": {"RoleId": 1, "RoleName": "A"}},
+                       "qqFriends": ["qq_bob", "qq_carol"]},
           "qq_bob": {"token": "tb", "nickName": "Bob", "gender": "nan", "figureurl_qq": "http://q/bob/", "qqFriends": ["qq_alice"], "starsSent": {"qq_alice": 3},
                      "game": {"RoleId": 2, "RoleName": "B", "RoleLevel": 12, "RoleJob": 2, "RoleBattleNum": 1800, "WeaponID": 7, "WeaponLevel": 1, "HeadID": 1, "HeadLevel": 1,
                               "ClothID": 1, "ClothLevel": 1, "GlovesID": 1, "GlovesLevel": 1, "ShoesID": 1, "ShoesLevel": 1}},
