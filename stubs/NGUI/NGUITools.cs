@@ -34,11 +34,7 @@ public static class NGUITools
         return null;
     }
 
-    public static void Destroy(Object obj)
-    {
-        if (obj is GameObject go) go.transform.parent = null;
-        Object.Destroy(obj);
-    }
+    public static void Destroy(Object obj) => Object.Destroy(obj);
 }
 
 public class BMSymbol
