@@ -133,8 +133,8 @@ public class UICycleScroll : MonoBehaviour
             UIVisitor visitor = widget.GetComponent<UIVisitor>();
             if (visitor != null)
             {
-                // The row index lives in UIVisitor.Index when present, otherwise in the GameObject
-                // name, which ExcuteChangeEvent and TickUpdate parse back as an int.
+                // ExcuteChangeEvent reads the row index from UIVisitor.Index when present, otherwise
+                // from the GameObject name; TickUpdate parses the name, which UpdateList sets for all.
                 visitor.Index = mItemList.Count;
             }
             else
