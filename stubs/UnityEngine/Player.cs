@@ -76,7 +76,6 @@ namespace UnityEngine
             if (pendingLevel != null)
             {
                 foreach (var go in GameObject.all.Where(g => g.transform.parent == null && !g.dontDestroy).ToArray()) Object.Destroy(go);
-                coroutines.RemoveAll(c => !c.owner);
                 LoadedLevels.Add(pendingLevel);
                 Console.WriteLine("[Application] LoadLevel " + pendingLevel);
                 pendingLevel = null;
