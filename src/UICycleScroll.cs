@@ -134,13 +134,10 @@ public class UICycleScroll : MonoBehaviour
             if (visitor != null)
             {
                 // ExcuteChangeEvent reads the row index from UIVisitor.Index when present, otherwise
-                // from the GameObject name; TickUpdate parses the name, which UpdateList sets for all.
+                // from the GameObject name; TickUpdate parses the name, so it is written for all.
                 visitor.Index = mItemList.Count;
             }
-            else
-            {
-                widget.name = mItemList.Count.ToString();
-            }
+            widget.name = mItemList.Count.ToString();
 
             mItemList.Add(widget);
         }

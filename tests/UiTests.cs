@@ -174,6 +174,16 @@ public class UiTests
         Assert.Equal(99, Drag(300, 0, 50, true, 1).Last());
     }
 
+    [Fact]
+    public void CycleScroll_InitAgainAfterScrollingBindsVisitorRowsFromTheStart()
+    {
+        var cs = Cycle(true, A.Horizontal, 2);
+        Drag(20, 0, 50, true, 2);
+        cs.Init(null, 16, 30, (w, i) => bound[w] = i, null);
+        Assert.Equal(0, Shown(true, 2)[0]);
+        Assert.Equal(29, Drag(45, 0, 50, true, 2).Last());
+    }
+
     static UIPicNumLogic PicNum(N type)
     {
         Support.NewScene();
