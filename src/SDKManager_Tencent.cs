@@ -283,10 +283,10 @@ public class SDKManager_Tencent : MonoBehaviour {
 				TencentUserManager.Ins().SetTencentData(res.friendInfo,res.selfOpenID);
 				TencentUserManager.Ins().SetTencentData(res.starList);
 			}
-			else
-			{
-				instance.Debug("WWW请求失败:"+www.error);
-			}
+		}
+		else
+		{
+			instance.Debug("WWW请求失败:"+www.error);
 		}
 	}
 	

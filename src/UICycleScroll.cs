@@ -33,8 +33,8 @@ public class UICycleScroll : MonoBehaviour
     private Transform _recycleRoot;
 
     /// <summary>
-    /// Falls back to the first child as the template and always hides it, so the template itself is
-    /// never shown as a live row.
+    /// Falls back to the first child as the template and hides it whenever there is one, so the
+    /// template itself is never shown as a live row.
     /// </summary>
     public Transform itemPrototype 
     {
@@ -44,7 +44,10 @@ public class UICycleScroll : MonoBehaviour
             {
                 m_itemPrototype = transform.GetChild(0);
             }
-            m_itemPrototype.gameObject.SetActive(false);
+            if (m_itemPrototype != null)
+            {
+                m_itemPrototype.gameObject.SetActive(false);
+            }
             return m_itemPrototype;
         }
     }
@@ -241,8 +244,8 @@ public class UICycleScroll : MonoBehaviour
             return;
         }
 
-        // With one widget or none, both ends are the same widget and there is nothing to move.
-        if (mItemList.Count <= 1)
+        // With one line of widgets or less, both ends are the same line and there is nothing to move.
+        if (mItemList.Count <= mMaxPerLine)
         {
             return;
         }
@@ -346,7 +349,7 @@ public class UICycleScroll : MonoBehaviour
     public void Reset()
     {
         // isReset keeps TickUpdate from recycling while widgets jump back to their start slots; it
-        // is cleared half a second later or on disable.
+        // is cleared half a second later, on disable, or at once when no widget moves.
         isReset = true;
 
         int targetIndex = mItemList.Count - 1;
@@ -356,6 +359,7 @@ public class UICycleScroll : MonoBehaviour
         if (baseIndex <= mStartIndex || baseIndex >= mMaxCount - 1)
         {
             scrollView.restrictWithinPanel = true;//直接拉出来
+            isReset = false;
             return;
         }
         else

@@ -331,7 +331,9 @@ public class UIFace : MonoBehaviour
             }
             else
             {
-                finalWidth += symbol.offsetX * NGUIText.pixelSize;
+                finalWidth += symbol.advance * NGUIText.pixelSize;
+                // The rest of the symbol's sequence is part of it, not characters of its own.
+                i += symbol.length - 1;
             }
             //要第一个符号高度
             if (i == 0)

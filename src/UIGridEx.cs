@@ -83,8 +83,8 @@ public class UIGridEx : UIWidgetContainer
     static public int SortByNameIndex(Transform a, Transform b)
     {
         int v1 = 0, v2 = 0;
-        // Children whose names are not integers sort after those that are.
-        if (!int.TryParse(a.name, out v1)) { return 1; }
+        // Children whose names are not integers sort after those that are, by name among themselves.
+        if (!int.TryParse(a.name, out v1)) { return int.TryParse(b.name, out v2) ? 1 : string.Compare(a.name, b.name); }
         if (!int.TryParse(b.name, out v2)) { return -1; }
         if (v1 > v2) return 1;
         else if (v1 < v2) return -1;
@@ -93,7 +93,7 @@ public class UIGridEx : UIWidgetContainer
     static public int SortByNameIndexUntoward(Transform a, Transform b)
     {
         int v1 = 0, v2 = 0;
-        if (!int.TryParse(a.name, out v1)) { return 1; }
+        if (!int.TryParse(a.name, out v1)) { return int.TryParse(b.name, out v2) ? 1 : -string.Compare(a.name, b.name); }
         if (!int.TryParse(b.name, out v2)) { return -1; }
         if (v1 > v2) return -1;
         else if (v1 < v2) return 1;

@@ -83,10 +83,10 @@ static class Support
     /// <summary>The game's assemblies loaded anew, as by a new process: fresh statics, the same files.</summary>
     public static Assembly NewProcess() => new Fresh().LoadFromAssemblyName(new AssemblyName("Assembly-CSharp"));
 
+    /// <summary>Not collectible: a collectible context whose object the GC takes starts unloading, and
+    /// its assemblies then fail to load what they use.</summary>
     class Fresh : AssemblyLoadContext
     {
-        public Fresh() : base(true) { }
-
         protected override Assembly Load(AssemblyName name) => name.Name is "Assembly-CSharp" or "UnityEngine"
             ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
     }

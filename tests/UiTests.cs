@@ -54,12 +54,13 @@ public class UiTests
     }
 
     [Theory]
-    [InlineData(false, true, "9,x,10")]
-    [InlineData(true, false, "10,9,x")]
-    [InlineData(true, true, "9,10,x")]
-    public void GridEx_SortsByNameOrIndex(bool sorted, bool byIndex, string order)
+    [InlineData(false, true, "9,x,10", "9,x,10")]
+    [InlineData(true, false, "9,x,10", "10,9,x")]
+    [InlineData(true, true, "9,x,10", "9,10,x")]
+    [InlineData(true, true, "a,b,c,d,e,f,g,h,i,j,k,l,m,n,o,p,q,1", "1,a,b,c,d,e,f,g,h,i,j,k,l,m,n,o,p,q")]
+    public void GridEx_SortsByNameOrIndex(bool sorted, bool byIndex, string names, string order)
     {
-        var g = GridEx(0, new int[0], "9", "x", "10");
+        var g = GridEx(0, new int[0], names.Split(','));
         (g.sorted, g.sortedByIndex) = (sorted, byIndex);
         Host.Frames(1);
         Assert.Equal(order, Order(g));
@@ -162,16 +163,32 @@ public class UiTests
         Assert.All(bound.Keys, w => Assert.True(w.gameObject.activeSelf));
     }
 
-    [Fact]
-    public void CycleScroll_ResetBindsThePoolFromTheStartAgain()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void CycleScroll_ResetBindsThePoolFromTheStartAgain(bool visitor)
     {
-        var cs = Cycle(false, A.Vertical, 0);
+        var cs = Cycle(visitor, A.Vertical, 0);
         Drag(80, 0, 50, true, 1);
         cs.Reset();
         sv.ResetPosition();
         Assert.Equal(Enumerable.Range(0, 5), Shown(true, 1));
         Host.Frames(31);
         Assert.Equal(99, Drag(300, 0, 50, true, 1).Last());
+        cs.ChangeDataCount(8);
+        cs.Reset();
+        cs.ChangeDataCount(100);
+        Assert.Equal(0, Drag(300, 0, -50, true, 1)[0]);
+    }
+
+    [Fact]
+    public void CycleScroll_InitWithNoTemplateDoesNothing()
+    {
+        Support.NewScene();
+        var grid = Go("grid", Go("sv", Go("root")));
+        grid.transform.parent.gameObject.AddComponent<UIScrollView>();
+        grid.AddComponent<UICycleScroll>().Init(null, 8, 100, null, null);
+        Assert.Equal(0, grid.transform.childCount);
     }
 
     [Fact]
@@ -237,6 +254,7 @@ public class UiTests
         label.pivot = pivot;
         var face = label.gameObject.AddComponent<UIFace>();
         if (faceAtlas) face.m_faceAtlas = Go("faces").AddComponent<UIAtlas>();
+        (NGUIText.useSymbols, NGUIText.symbols) = (true, new List<BMSymbol> { new BMSymbol { sequence = ":)", advance = 20 } });
         return label;
     }
 
@@ -277,6 +295,7 @@ public class UiTests
     [InlineData(@"a\ue00xb\ue002", true, "ue002@(64.0, 0.0, 0.0)")]
     [InlineData(@"a\ue002b\ue00", true, "ue002@(8.0, 0.0, 0.0)")]
     [InlineData(@"a\ue002b\ue001", false, "item_gold@(32.0, 0.0, 0.0)")]
+    [InlineData(@"a:)b\ue002", true, "ue002@(36.0, 0.0, 0.0)")]
     public void Face_ParsesOnlyWholeEscapes(string text, bool faceAtlas, string faces)
     {
         var label = Label(P.TopLeft, faceAtlas);

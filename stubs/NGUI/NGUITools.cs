@@ -1,5 +1,6 @@
 // Replacement for the NGUI toolkit (own code, not NGUI): the helpers and the text measuring that
 // the game calls, with a plain stand-in font whose glyphs all advance half the font size.
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -39,7 +40,9 @@ public static class NGUITools
 
 public class BMSymbol
 {
-    public int offsetX;
+    public string sequence;
+    public int advance;
+    public int length => sequence.Length;
 }
 
 public static class NGUIText
@@ -59,8 +62,11 @@ public static class NGUIText
 
     public static string StripSymbols(string text) => text == null ? null : symbolCode.Replace(text, "");
 
-    /// <summary>The stand-in font has no symbols.</summary>
-    public static BMSymbol GetSymbol(string text, int offset, int textLength) => null;
+    /// <summary>The stand-in font's symbols: none unless a host adds some.</summary>
+    public static List<BMSymbol> symbols = new List<BMSymbol>();
+
+    public static BMSymbol GetSymbol(string text, int offset, int textLength) =>
+        symbols.Find(s => string.CompareOrdinal(text, offset, s.sequence, 0, s.length) == 0 && offset + s.length <= textLength);
 
     public static GlyphInfo GetGlyph(int ch, int prev) => new GlyphInfo { advance = fontSize * 0.5f };
 }
