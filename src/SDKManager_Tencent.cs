@@ -147,7 +147,7 @@ public class SDKManager_Tencent : MonoBehaviour {
 		if(result != null)
 		{
 			string userNick = result["NickName"] as string;
-			string userHead = result["OpenId"] as string;
+			string userOpenId = result["OpenId"] as string;
 			NickName = userNick;
 			
 			if(QueryInfoCallback != null)
@@ -339,20 +339,20 @@ public class SDKManager_Tencent : MonoBehaviour {
 	public string MD5Encrypt (string pToEncrypt, string eKey) {
 		pToEncrypt = pToEncrypt + eKey;
 		System.Security.Cryptography.MD5CryptoServiceProvider md5 = new System.Security.Cryptography.MD5CryptoServiceProvider ();
-		byte[] inputBye;
-		byte[] outputBye;
-		inputBye = System.Text.Encoding.UTF8.GetBytes (pToEncrypt);
-		outputBye = md5.ComputeHash (inputBye);
+		byte[] inputBytes;
+		byte[] outputBytes;
+		inputBytes = System.Text.Encoding.UTF8.GetBytes (pToEncrypt);
+		outputBytes = md5.ComputeHash (inputBytes);
 		string sMD5 = string.Empty;
-		for (int i = 0; i < outputBye.Length; i = i + 1) {
-			sMD5 = sMD5 + Convert.ToString (outputBye[i], 16).PadLeft (2, '0');
+		for (int i = 0; i < outputBytes.Length; i = i + 1) {
+			sMD5 = sMD5 + Convert.ToString (outputBytes[i], 16).PadLeft (2, '0');
 		}
 		sMD5 = sMD5.PadLeft (32, '0');
 		return sMD5;
 	}
  
 	private string GetMSDKUrl (string sysInfo, string uri) {
-		return MDSK_Url_Root + sysInfo + uri;
+		return MSDK_Url_Root + sysInfo + uri;
 	}
  
 	private string MSDKGetURI (string appid, string openid, int timestamp, string sig, string msdkExtInfo, string appToken) {
@@ -747,7 +747,7 @@ public class SDKManager_Tencent : MonoBehaviour {
 		}
 	}
 
-	private const string MDSK_Url_Root = "http://msdk.qq.com";
+	private const string MSDK_Url_Root = "http://msdk.qq.com";
 	private int msdk_encode = 1;
 	private string relationQQFriends_Detail = "/relation/qqfriends_detail/";
 	private string relationQQVIP_Detail = "/relation/qqfriends_vip/";
