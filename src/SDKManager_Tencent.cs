@@ -323,16 +323,13 @@ public class SDKManager_Tencent : MonoBehaviour {
 	//对openID做MD5验证生成校验码
 	private string GetMSDKSig (string appkey, ref int timestamp) {
 		timestamp = (int) DateTimeToUTC (DateTime.Now);
-		string str = MD5Encrypt (appkey, timestamp.ToString ());
-		return str;
+		return MD5Encrypt (appkey, timestamp.ToString ());
 	}
  
 	//转化UTC时间戳
 	public double DateTimeToUTC (DateTime tem) {
-		double time = 0;
 		DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime (new DateTime (1970, 1, 1, 0, 0, 0));
-		time = (tem - startTime).TotalSeconds;
-		return time;
+		return (tem - startTime).TotalSeconds;
 	}
  
 	//对openId进行MD5哈希运算验证
