@@ -179,7 +179,7 @@ public class SDKManager_Tencent : MonoBehaviour {
 	{
 		WWWForm form = new WWWForm();
 		Hashtable ht = new Hashtable();
-		ht.Add("cmd", 3);
+		ht.Add("cmd", request.cmd);
 		ht.Add("token", request.token);
 		ht.Add("isQQ", request.isQQ);
 		ht.Add("isIos", request.isIos);
@@ -190,7 +190,7 @@ public class SDKManager_Tencent : MonoBehaviour {
 		ht.Add("allOpenID", request.allOpenID);
 		
 		string content = React.JsonSerializer.Encode(ht);
-		form.AddField("cmd", 3);
+		form.AddField("cmd", request.cmd);
 		form.AddField("content", content);
 		WWW www = new WWW(url, form);
 		yield return www;
