@@ -88,16 +88,16 @@ public class UIFace : MonoBehaviour
             if (text[offset + 2] == 'e')
             {
                 result += "e";
-                bool destroy = true;
+                bool isFace = true;
                 for (int i = 0; i < 3; ++i)
                 {
                     if (!CheckIsNum(text[offset + 3 + i], ref result))
                     {
-                        destroy = false;
+                        isFace = false;
                         break;
                     }
                 }
-                if (destroy)
+                if (isFace)
                 {
                     string preCharacters = text.Substring(lastOffset, offset - lastOffset);
                     int tempw = 0, temph = 0;
@@ -139,18 +139,18 @@ public class UIFace : MonoBehaviour
         // always skipped.
         if (text[offset + 1] == 'u' && text[offset + 2] == 'e')
         {
-            bool destroy = true;
+            bool isFace = true;
             //省去了前两位的判断
             for (int i = 0; i < 1; ++i)
             {
                 string result = string.Empty;
                 if (!CheckIsNum(text[offset + 3 + i], ref result))
                 {
-                    destroy = false;
+                    isFace = false;
                     break;
                 }
             }
-            if (destroy)
+            if (isFace)
             {
                 offset += numCount; //下标偏移量
                 return true;
