@@ -295,7 +295,7 @@ public class UIFace : MonoBehaviour
             text = NGUIText.StripSymbols(text);
         }
         int lastChar = 0;
-        int currentLineWidth = 0;
+        int prevChar = 0;
 
         float finalWidth = 0f;
         int finalCharacterIndex;
@@ -310,23 +310,23 @@ public class UIFace : MonoBehaviour
         for (int i = 0; i < finalCharacterIndex; ++i)
         {
             //计算后
-            lastChar = (int)text[i];
+            lastChar = text[i];
             if (lastChar == '\n')
             {
                 prewidth = 0;
                 preheight -= NGUIText.fontSize;
                 lastChar = 0;
-                currentLineWidth = 0;
+                prevChar = 0;
                 finalWidth = 0f;
                 continue;
             }
             BMSymbol symbol = NGUIText.useSymbols ? NGUIText.GetSymbol(text, i, finalCharacterIndex) : null;
             if (symbol == null)
             {
-                NGUIText.GlyphInfo glyph = NGUIText.GetGlyph(lastChar, currentLineWidth);
+                NGUIText.GlyphInfo glyph = NGUIText.GetGlyph(lastChar, prevChar);
                 if (glyph == null) continue;
                 // The previous character is passed as context to the next GetGlyph call.
-                currentLineWidth = lastChar;
+                prevChar = lastChar;
                 finalWidth += NGUIText.finalSpacingX + glyph.advance;
             }
             else
