@@ -107,8 +107,7 @@ public class IAPHelper
         if (!string.IsNullOrEmpty(receipts))
         {
             // The trailing "<span>" leaves an empty last element. Readers must skip empty entries.
-            string[] attrib = receipts.Split(SPLIT_PARAM_ARR, StringSplitOptions.None);
-            return attrib;
+            return receipts.Split(SPLIT_PARAM_ARR, StringSplitOptions.None);
         }
         else
         {
