@@ -10,7 +10,7 @@ using UnityEngine;
 [RequireComponent(typeof(UIGrid))]
 public class UICycleScroll : MonoBehaviour
 {
-    public delegate void UpdateItemDelegate(UIWidget widge, int index);
+    public delegate void UpdateItemDelegate(UIWidget widget, int index);
 
     public UIScrollView scrollView;
     public UIGrid grid;
@@ -173,11 +173,11 @@ public class UICycleScroll : MonoBehaviour
         mMaxCount = dataCount;
         for (int i = 0; i < mItemList.Count; ++i)
         {
-            UIWidget widge = mItemList[i];
-            widge.name = i.ToString();
-            widge.Invalidate(true);
+            UIWidget widget = mItemList[i];
+            widget.name = i.ToString();
+            widget.Invalidate(true);
             // With fewer rows than widgets, the surplus widgets start hidden.
-            widge.gameObject.SetActive(i < dataCount);
+            widget.gameObject.SetActive(i < dataCount);
         }
     }
 
