@@ -139,7 +139,6 @@ public class DownloadObbManager : MonoBehaviour
     protected IEnumerator loadLevel()
     {
         Debug.Log("DownloadObbManager loadLevel");
-        string loadPath = null;
 
 
         Debug.Log("download obb load level~~~");
@@ -151,7 +150,6 @@ public class DownloadObbManager : MonoBehaviour
             mainPath = GooglePlayDownloader.GetMainOBBPath(expPath);
           
         } while (mainPath == null);
-            loadPath = mainPath;
 
 
             // The flag is set before the first yield, so coroutines that reach this point later
@@ -160,7 +158,7 @@ public class DownloadObbManager : MonoBehaviour
             {
                 Debug.Log("download obb load level2~~~");
                 downloadStarted = true;
-                uri = "file://" + loadPath;
+                uri = "file://" + mainPath;
 
                 // Version 0 is the cache key, so the same file URI with version 0 is served from
                 // the cache once cached.
